@@ -1,0 +1,12 @@
+using Microsoft.AspNetCore.Components;
+
+namespace convoview.Pages
+{
+
+    public partial class Index
+    {
+        [Inject]
+        private convoview.Auxiliar.Campos campo { get; set; }
+        
+    }
+}
