@@ -19,7 +19,6 @@ namespace convoview.Pages
 {
     using convoview.Auth;
     using convoview.Auxiliar;
-    using convoview.Components;
     using convoview.Services;
     using Toolbelt.Blazor.FileDropZone;
 

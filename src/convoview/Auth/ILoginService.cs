@@ -1,0 +1,10 @@
+using convoview.Auxiliar;
+
+namespace convoview.Auth
+{
+    public interface ILoginService
+    {
+        Task Login(Token token);
+        Task Logout();
+    }
+}
