@@ -9,9 +9,10 @@ using convoview.Auxiliar;
 namespace convoview.Services
 {
     /// <summary>
-    /// The generic methods use the injected HttpClient with whatever configuration it has. Login,
-    /// ValLogin, Register, the offer lists and GetPlaza each build a bare new HttpClient, so those
-    /// requests carry none of it and need absolute URLs.
+    /// The generic methods and GetPlaza use the injected HttpClient with whatever configuration it
+    /// has, so the position view knows whether the signed-in user applied. Login, ValLogin,
+    /// Register and the offer lists each build a bare new HttpClient, so those requests carry none
+    /// of it and need absolute URLs.
     /// </summary>
     public class ApiConvo : IApiConvo
     {
@@ -20,6 +21,12 @@ namespace convoview.Services
         {
             this.httpClient = httpClient;
         }
+
+        /// <summary>
+        /// Every request goes to the configured API address, the injected HttpClient's base
+        /// address, with the path and query that the caller wrote.
+        /// </summary>
+        private string Url(string url) => new Uri(httpClient.BaseAddress, new Uri(url).PathAndQuery).ToString();
 
         /// <summary>
         /// A new options instance is created on every access. Property names are matched ignoring
@@ -38,7 +45,7 @@ namespace convoview.Services
             // server's message. The error flag is the inverse of the success status.
             var httpClient = new HttpClient();
             //url
-            var request = new HttpRequestMessage(HttpMethod.Post, "https://convocatorias.example/apiconvo/api/auth/login");
+            var request = new HttpRequestMessage(HttpMethod.Post, Url("https://convocatorias.example/apiconvo/api/auth/login"));
             // The anonymous type gives the JSON {"correo": ...}. Names are kept as written because
             // the default serializer applies no naming policy, and a null encoding means UTF-8.
             var content = new StringContent(JsonSerializer.Serialize(new { correo }), null, "application/json");
@@ -52,7 +59,7 @@ namespace convoview.Services
         {
             var httpClient = new HttpClient();
             //url
-            var request = new HttpRequestMessage(HttpMethod.Post, "https://convocatorias.example/apiconvo/api/auth/valotp");
+            var request = new HttpRequestMessage(HttpMethod.Post, Url("https://convocatorias.example/apiconvo/api/auth/valotp"));
             // The request body has exactly the fields correo, otp and hotp under these names.
             var content = new StringContent(JsonSerializer.Serialize(new { correo, otp, hotp }), null, "application/json");
             request.Content = content;
@@ -66,7 +73,7 @@ namespace convoview.Services
         {
             var httpClient = new HttpClient();
             //url
-            var request = new HttpRequestMessage(HttpMethod.Post, "https://convocatorias.example/apiconvo/api/auth/register");
+            var request = new HttpRequestMessage(HttpMethod.Post, Url("https://convocatorias.example/apiconvo/api/auth/register"));
             var content = new StringContent(JsonSerializer.Serialize(new
             {
                 dni,
@@ -86,7 +93,7 @@ namespace convoview.Services
         {
             var httpClient = new HttpClient();
             //url
-            var request = new HttpRequestMessage(HttpMethod.Get, "https://convocatorias.example/apiconvo/api/convocatoria");
+            var request = new HttpRequestMessage(HttpMethod.Get, Url("https://convocatorias.example/apiconvo/api/convocatoria"));
            
             var response = await httpClient.SendAsync(request);
             return new HttpResponseWrapper<object>(await response.Content.ReadAsStringAsync(), !response.IsSuccessStatusCode, response);
@@ -96,7 +103,7 @@ namespace convoview.Services
         {
             var httpClient = new HttpClient();
             //url
-            var request = new HttpRequestMessage(HttpMethod.Get, "https://convocatorias.example/apiconvo/api/convocatoria/all");
+            var request = new HttpRequestMessage(HttpMethod.Get, Url("https://convocatorias.example/apiconvo/api/convocatoria/all"));
 
             var response = await httpClient.SendAsync(request);
             return new HttpResponseWrapper<object>(await response.Content.ReadAsStringAsync(), !response.IsSuccessStatusCode, response);
@@ -108,7 +115,7 @@ namespace convoview.Services
         {
             // T is not used. The body is deserialized only on a success status. Otherwise Response
             // is default and Error is true.
-            var responseHttp = await httpClient.PostAsync(url, archivo);
+            var responseHttp = await httpClient.PostAsync(Url(url), archivo);
             if (responseHttp.IsSuccessStatusCode)
             {
                 var respuesta = await DeserializarRespuesta<TResponse>(responseHttp, OpcionesPorDefectoJSON);
@@ -125,7 +132,7 @@ namespace convoview.Services
         {
             // Malformed or empty JSON in a success response throws from DeserializarRespuesta and
             // is not turned into an error flag.
-            var respuestaHTTP = await httpClient.GetAsync(url);
+            var respuestaHTTP = await httpClient.GetAsync(Url(url));
             if (respuestaHTTP.IsSuccessStatusCode)
             {
                 var response = await DeserializarRespuesta<T>(respuestaHTTP, OpcionesPorDefectoJSON);
@@ -141,9 +148,8 @@ namespace convoview.Services
 
         public async Task<HttpResponseWrapper<object>> GetPlaza(string endpoint)
         {
-            var httpClient = new HttpClient();
             //url
-            var request = new HttpRequestMessage(HttpMethod.Get, endpoint);
+            var request = new HttpRequestMessage(HttpMethod.Get, Url(endpoint));
             var response = await httpClient.SendAsync(request);
             return new HttpResponseWrapper<object>(await response.Content.ReadAsStringAsync(), !response.IsSuccessStatusCode, response);
         }
@@ -156,14 +162,14 @@ namespace convoview.Services
             // response body is never read.
             var enviarJSON = JsonSerializer.Serialize(enviar);
             var enviarContent = new StringContent(enviarJSON, Encoding.UTF8, "application/json");
-            var response = await httpClient.PostAsync(url, enviarContent);
+            var response = await httpClient.PostAsync(Url(url), enviarContent);
             return new HttpResponseWrapper<object>(null, !response.IsSuccessStatusCode, response);
         }
 
         public async Task<HttpResponseWrapper<object>> Post<T>(string url, string param)
         {
             var enviarContent = new StringContent(param, Encoding.UTF8, "application/json");
-            var response = await httpClient.PostAsync(url, enviarContent);
+            var response = await httpClient.PostAsync(Url(url), enviarContent);
             return new HttpResponseWrapper<object>(response.Content.ToString(), !response.IsSuccessStatusCode, response);
         }
 
@@ -171,7 +177,7 @@ namespace convoview.Services
         {
             var enviarJSON = JsonSerializer.Serialize(enviar);
             var enviarContent = new StringContent(enviarJSON, Encoding.UTF8, "application/json");
-            var responseHttp = await httpClient.PostAsync(url, enviarContent);
+            var responseHttp = await httpClient.PostAsync(Url(url), enviarContent);
             if (responseHttp.IsSuccessStatusCode)
             {
                 var respuesta = await DeserializarRespuesta<TResponse>(responseHttp, OpcionesPorDefectoJSON);
@@ -191,7 +197,7 @@ namespace convoview.Services
         public async Task<HttpResponseWrapper<TResponse>> Post<T, TResponse>(string url, string param)
         {
             var enviarContent = new StringContent(param, Encoding.UTF8, "application/json");
-            var responseHttp = await httpClient.PostAsync(url, enviarContent);
+            var responseHttp = await httpClient.PostAsync(Url(url), enviarContent);
             if (responseHttp.IsSuccessStatusCode)
             {
                 var respuesta = await DeserializarRespuesta<TResponse>(responseHttp, OpcionesPorDefectoJSON);
@@ -206,7 +212,7 @@ namespace convoview.Services
 
         public async Task<HttpResponseWrapper<TResponse>> Get<T, TResponse>(string url)
         {
-            var responseHttp = await httpClient.GetAsync(url);
+            var responseHttp = await httpClient.GetAsync(Url(url));
             if (responseHttp.IsSuccessStatusCode)
             {
                 var response = await DeserializarRespuesta<TResponse>(responseHttp, OpcionesPorDefectoJSON);
@@ -223,7 +229,7 @@ namespace convoview.Services
         {
             // The body is never read. The value is always default, and only the status decides
             // Error.
-            var responseHTTP = await httpClient.DeleteAsync(url);
+            var responseHTTP = await httpClient.DeleteAsync(Url(url));
             if (responseHTTP.IsSuccessStatusCode)
             {
                 return new HttpResponseWrapper<T>(default, false, responseHTTP);
@@ -238,7 +244,7 @@ namespace convoview.Services
         public async Task<HttpResponseWrapper<object>> Put<T>(string url, string param)
         {
             var enviarContent = new StringContent(param, Encoding.UTF8, "application/json");
-            var response = await httpClient.PutAsync(url, enviarContent);
+            var response = await httpClient.PutAsync(Url(url), enviarContent);
             return new HttpResponseWrapper<object>(response.Content.ToString(), !response.IsSuccessStatusCode, response);
         }
 
