@@ -203,7 +203,6 @@ namespace convoview.Pages
 
             builder.OpenElement(22, "h2");
             builder.AddAttribute(23, "class", "accordion-header");
-            builder.AddAttribute(24, "id", plaza.Id_plaza);
             builder.OpenElement(25, "button");
             builder.AddAttribute(26, "class", "accordion-button " + getClass(i, "", "collapsed"));
             builder.AddAttribute(27, "type", "button");
@@ -302,7 +301,7 @@ namespace convoview.Pages
             }
             else if (all == null)
             {
-                builder.AddMarkupContent(74, "<div class=\"row mt-4\"><div class=\"col text-end\"><a href=\"help\" class=\"btn btn-primary rounded-pill px-3\">¿Cómo pustularse?</a></div></div>");
+                builder.AddMarkupContent(74, "<div class=\"row mt-4\"><div class=\"col text-end\"><a href=\"help\" class=\"btn btn-primary rounded-pill px-3\">¿Cómo postularse?</a></div></div>");
             }
             else
             {

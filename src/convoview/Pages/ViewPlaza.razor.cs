@@ -65,7 +65,7 @@ namespace convoview.Pages
 
                 if (plzs.EsPostulado == null)
                 {
-                    builder.AddMarkupContent(100, "<div class=\"row mt-4\"><div class=\"col text-end\"><a href=\"help\" class=\"btn btn-primary rounded-pill px-3\">¿Cómo pustularse?</a></div></div>");
+                    builder.AddMarkupContent(100, "<div class=\"row mt-4\"><div class=\"col text-end\"><a href=\"help\" class=\"btn btn-primary rounded-pill px-3\">¿Cómo postularse?</a></div></div>");
                 }
                 else if (plzs.EsPostulado == "1")
                 {
