@@ -43,7 +43,7 @@ namespace convoview.Services
         {
             // The body is read as text whether or not the call succeeded, so callers can show the
             // server's message. The error flag is the inverse of the success status.
-            var httpClient = new HttpClient();
+            using var httpClient = new HttpClient();
             //url
             var request = new HttpRequestMessage(HttpMethod.Post, Url("https://convocatorias.example/apiconvo/api/auth/login"));
             // The anonymous type gives the JSON {"correo": ...}. Names are kept as written because
@@ -57,7 +57,7 @@ namespace convoview.Services
 
         public async Task<HttpResponseWrapper<object>> ValLogin(string correo, string otp, string hotp)
         {
-            var httpClient = new HttpClient();
+            using var httpClient = new HttpClient();
             //url
             var request = new HttpRequestMessage(HttpMethod.Post, Url("https://convocatorias.example/apiconvo/api/auth/valotp"));
             // The request body has exactly the fields correo, otp and hotp under these names.
@@ -71,7 +71,7 @@ namespace convoview.Services
 
         public async Task<HttpResponseWrapper<object>> Register(string dni, string nombres, string apellidos, string correo, string celular)
         {
-            var httpClient = new HttpClient();
+            using var httpClient = new HttpClient();
             //url
             var request = new HttpRequestMessage(HttpMethod.Post, Url("https://convocatorias.example/apiconvo/api/auth/register"));
             var content = new StringContent(JsonSerializer.Serialize(new
@@ -91,7 +91,7 @@ namespace convoview.Services
         /*Get ofertas UNIDAD */
         public async Task<HttpResponseWrapper<object>> GetConvocatoriasAbiertas()
         {
-            var httpClient = new HttpClient();
+            using var httpClient = new HttpClient();
             //url
             var request = new HttpRequestMessage(HttpMethod.Get, Url("https://convocatorias.example/apiconvo/api/convocatoria"));
            
@@ -101,7 +101,7 @@ namespace convoview.Services
 
         public async Task<HttpResponseWrapper<object>> GetTodasConvocatorias()
         {
-            var httpClient = new HttpClient();
+            using var httpClient = new HttpClient();
             //url
             var request = new HttpRequestMessage(HttpMethod.Get, Url("https://convocatorias.example/apiconvo/api/convocatoria/all"));
 
@@ -170,7 +170,7 @@ namespace convoview.Services
         {
             var enviarContent = new StringContent(param, Encoding.UTF8, "application/json");
             var response = await httpClient.PostAsync(Url(url), enviarContent);
-            return new HttpResponseWrapper<object>(response.Content.ToString(), !response.IsSuccessStatusCode, response);
+            return new HttpResponseWrapper<object>(await response.Content.ReadAsStringAsync(), !response.IsSuccessStatusCode, response);
         }
 
         public async Task<HttpResponseWrapper<TResponse>> Post<T, TResponse>(string url, T enviar)
@@ -245,7 +245,7 @@ namespace convoview.Services
         {
             var enviarContent = new StringContent(param, Encoding.UTF8, "application/json");
             var response = await httpClient.PutAsync(Url(url), enviarContent);
-            return new HttpResponseWrapper<object>(response.Content.ToString(), !response.IsSuccessStatusCode, response);
+            return new HttpResponseWrapper<object>(await response.Content.ReadAsStringAsync(), !response.IsSuccessStatusCode, response);
         }
 
         /// <summary>
