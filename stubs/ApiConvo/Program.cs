@@ -111,11 +111,9 @@ api.MapGet("convocatoria/all", () => Results.Ok(new { data = d.Convocatorias.Sel
 api.MapGet("convocatoria/plazas/{id}", (string id, ClaimsPrincipal user) => PlazasPorCategoria(id, Correo(user), true));
 api.MapGet("convocatoria/all/plazas/{id}", (string id, ClaimsPrincipal user) => PlazasPorCategoria(id, Correo(user), false));
 
+// The enabled positions with that id: an empty list for an unknown one.
 api.MapGet("plaza/view/{id}", (string id, ClaimsPrincipal user) =>
-{
-    var p = d.Plazas.Find(p => p.Id == id && p.Enabled);
-    return p == null ? Results.Content("null", "application/json") : Results.Json(new[] { PlazaVista(p, Correo(user)) });
-});
+    Results.Json(d.Plazas.Where(p => p.Id == id && p.Enabled).Select(p => PlazaVista(p, Correo(user)))));
 
 /* The applicant's CV and applications */
 

@@ -128,11 +128,13 @@ namespace convoview.Pages
             if (httpResponse.Error)
             {
                 error = await httpResponse.ObtenerMensajeError();
+                await swal.FireAsync("Error", error, SweetAlertIcon.Error);
+                cplazas = null;
             }
             else if (httpResponse.Response != null)
             {
                 Plaza[]? plds = JsonConvert.DeserializeObject<Plaza[]>(httpResponse.Response.ToString());
-                if (plds != null)
+                if (plds?.Length > 0)
                 {
                     cplazas = plds[0];
 
@@ -241,6 +243,10 @@ namespace convoview.Pages
                         }
                     }
 
+                }
+                else
+                {
+                    await swal.FireAsync("Error", await httpResponse.ObtenerMensajeError(), SweetAlertIcon.Error);
                 }
 
             }
