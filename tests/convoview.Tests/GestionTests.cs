@@ -85,11 +85,13 @@ namespace convoview.Tests
 
             app.FindAll("tbody tr")[2].Click();
             await Esperar(app, () => Assert.Equal(descripcion, JSInterop.Invocations["componentes.cargarHtml"][^1].Arguments[1]));
-            app.FindAll(".modal input.form-control")[0].Change("Analista de datos senior");
+            app.FindAll(".modal input.form-control")[0].Change("Analista de datos \"senior\"");
             app.Find(".modal form").Submit();
-            await Esperar(app, () => Assert.Contains("Analista de datos senior", app.Find("tbody").TextContent));
+            // The row shows the dialog's own object, so only the closed dialog tells the save worked.
+            await Esperar(app, () => Assert.Empty(app.FindAll(".modal")));
+            Assert.Contains("Analista de datos \"senior\"", app.Find("tbody").TextContent);
 
-            app.FindAll("tbody tr")[2].Click();
+            await app.InvokeAsync(() => app.FindAll("tbody tr")[2].Click());
             await Esperar(app, () => Assert.Equal(3, JSInterop.Invocations["componentes.cargarHtml"].Count));
             app.Find(".modal .btn-danger").Click();
             app.WaitForAssertion(() => Assert.Equal(2, app.FindAll("tbody tr").Count));

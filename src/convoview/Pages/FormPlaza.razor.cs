@@ -112,9 +112,9 @@ namespace convoview.Pages
             // The editor is not bound to Plz, so the description has to be read from it at submit
             // time, before the body is built.
             this.Plz.Desc_plaza = await QuillHtml.GetHTML();
-            // The JSON body below is built by string concatenation with each value wrapped in
-            // double quotes, so a double quote left in the editor HTML would end the string early;
-            // turning them into single quotes keeps the body parseable.
+            // Double quotes in the editor HTML are sent as single quotes. In the JSON body below,
+            // the name, description and salary go through JsonConvert.ToString, which adds their
+            // quotes and escapes the text; the ids are placed between literal quotes.
             Plz.Desc_plaza = Plz.Desc_plaza.Replace("\"", "'");
             this.StateHasChanged();
 
@@ -126,9 +126,9 @@ namespace convoview.Pages
             {
                 //lOGICA PARA CREAR UNA NUEVA PLAZA 
                 var data = @"{
-    ""nomb_plaza"": """ + Plz.Nomb_plaza + @""",
-    ""desc_plaza"": """ + Plz.Desc_plaza + @""",
-    ""sala_plaza"":""" + Plz.Sala_plaza + @""",
+    ""nomb_plaza"": " + JsonConvert.ToString(Plz.Nomb_plaza) + @",
+    ""desc_plaza"": " + JsonConvert.ToString(Plz.Desc_plaza) + @",
+    ""sala_plaza"":" + JsonConvert.ToString(Plz.Sala_plaza) + @",
     ""idcatplaza"": """ + Plz.IdCatPlaza + @""",
     ""idcontrato"": """ + Plz.IdContrato + @""",
     ""iddedic"": """ + Plz.IdDedi + @""",
@@ -172,9 +172,9 @@ namespace convoview.Pages
             {
                 //lOGICA PARA EDITAR PLAZA 
                 var data = @"{
-    ""nomb_plaza"": """ + Plz.Nomb_plaza + @""",
-    ""desc_plaza"": """ + Plz.Desc_plaza + @""",
-    ""sala_plaza"":""" + Plz.Sala_plaza + @""",
+    ""nomb_plaza"": " + JsonConvert.ToString(Plz.Nomb_plaza) + @",
+    ""desc_plaza"": " + JsonConvert.ToString(Plz.Desc_plaza) + @",
+    ""sala_plaza"":" + JsonConvert.ToString(Plz.Sala_plaza) + @",
     ""idcatplaza"": """ + Plz.IdCatPlaza + @""",
     ""idcontrato"": """ + Plz.IdContrato + @""",
     ""iddedic"": """ + Plz.IdDedi + @""",
