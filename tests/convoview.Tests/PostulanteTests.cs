@@ -43,6 +43,9 @@ namespace convoview.Tests
             await Esperar(app, () => Assert.Contains("Formato de archivo incorrecto", Alertas()));
             Assert.Equal("http://localhost/upload/1", Navegacion.Uri);
 
+            app.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromBinary(new byte[15 * 1024 * 1024 + 1], "cv.pdf", contentType: "application/pdf"));
+            await Esperar(app, () => Assert.Contains("Solo se permite archivo de hasta 15 MB", Alertas()));
+
             var pdf = File.ReadAllBytes(Path.Combine(ApiStandIn.Raiz(), "stubs", "ApiConvo", "cv-ana.pdf"));
             app.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromBinary(pdf, "cv.pdf", contentType: "application/pdf"));
             app.WaitForAssertion(() => Assert.Equal("http://localhost/detalles/1", Navegacion.Uri));

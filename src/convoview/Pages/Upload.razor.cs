@@ -55,7 +55,7 @@ namespace convoview.Pages
 
         /// <summary>
         /// 15 × 1024 × 1024 = 15,728,640 bytes. OpenReadStream throws for a larger file, and that
-        /// file is then recorded with ErrorCode 6.
+        /// file is then recorded with ErrorCode 6 and the user is told of the limit.
         /// </summary>
         long maxFileSize = 1024 * 1024 * 15;
         /// <summary>
@@ -221,6 +221,7 @@ namespace convoview.Pages
             Logger.LogInformation("file -> " + SelectedFileName);
             SelectedFile = args.File;
             ErrorText = "";
+            uploadResults.Clear();
 
             // Only the first file's reported type is checked. StartsWith also accepts a type that
             // carries parameters after the PDF media type.
@@ -242,8 +243,8 @@ namespace convoview.Pages
                 foreach (var file in args.GetMultipleFiles(this.maxAllowedFiles))
                 {
                     // A name that already has an UploadResult, which only a failed add creates, is
-                    // skipped on every later selection for the life of this component. Each name
-                    // is added at most once, so SingleOrDefault does not meet duplicates.
+                    // skipped for the rest of this selection; each selection starts with none. Each
+                    // name is added at most once, so SingleOrDefault does not meet duplicates.
                     if (uploadResults.SingleOrDefault(
                         f => f.FileName == file.Name) is null)
                     {
@@ -283,6 +284,8 @@ namespace convoview.Pages
                                     FileName = file.Name,
                                     ErrorCode = 6,
                                 });
+                            await swal.FireAsync("Archivo no cargado", "Solo se permite archivo de hasta 15 MB",
+                                SweetAlertIcon.Warning);
                         }
                     }
                 }
