@@ -1,4 +1,5 @@
 using Bunit;
+using System.Net.Http.Json;
 using Xunit;
 
 namespace convoview.Tests
@@ -131,6 +132,26 @@ namespace convoview.Tests
 
             Assert.Contains("Ana Torres", app.Markup);
             Assert.Equal(2, app.FindAll("h5").Count);
+        }
+
+        [Fact]
+        public async Task ApplicationsOfACallNoLongerManagedAreNotShownUnderIt()
+        {
+            await IniciarSesion("gestor@convo.example");
+            var app = Abrir("/application");
+            await Esperar(app, () => app.Find("select"));
+            app.Find("select").Change("1");
+            await Esperar(app, () => Assert.Contains("Ana Torres", app.Markup));
+            using var cliente = new HttpClient { BaseAddress = new Uri(api.Url) };
+            cliente.DefaultRequestHeaders.Authorization = new("Bearer", await Token("admin@convo.example"));
+            var movida = await cliente.PutAsJsonAsync("apiconvo/api/convo/3", new { nomb_convo = "Convocatoria docentes 2025", desc_convo = "",
+                fini_convo = "2025-01-01", ffin_convo = "2025-03-31", periodo = "2026-1", idcategoria = "1", iddepart = "2", enable = "1" });
+            Assert.True(movida.IsSuccessStatusCode);
+
+            app.Find("select").Change("3");
+
+            app.WaitForAssertion(() => Assert.Empty(app.FindAll("h5")));
+            Assert.DoesNotContain("Ana Torres", app.Markup);
         }
     }
 }

@@ -62,13 +62,21 @@ namespace convoview.Tests
         /// </summary>
         protected async Task<string> IniciarSesion(string correo)
         {
+            var token = await Token(correo);
+            JSInterop.Setup<string>("localStorage.getItem", ProveedorAutenticacionJWT.TOKENKEY).SetResult(token);
+            return token;
+        }
+
+        /// <summary>
+        /// The token the API gives for the mailed code.
+        /// </summary>
+        protected async Task<string> Token(string correo)
+        {
             var cliente = Services.GetRequiredService<IApiConvo>();
             var login = await cliente.Login(correo);
             var otp = JObject.Parse(login.Response.ToString())["data"]["otp"].ToString();
             var validacion = await cliente.ValLogin(correo, api.Codigo(correo), otp);
-            var token = JObject.Parse(validacion.Response.ToString())["token"].ToString();
-            JSInterop.Setup<string>("localStorage.getItem", ProveedorAutenticacionJWT.TOKENKEY).SetResult(token);
-            return token;
+            return JObject.Parse(validacion.Response.ToString())["token"].ToString();
         }
 
         /// <summary>

@@ -31,8 +31,8 @@ namespace convoview.Pages
         /// </summary>
         private Convocatoria[] convo;
         /// <summary>
-        /// Replaced as a whole on each successful selection. It stays null until the first call has
-        /// been chosen.
+        /// Cleared on each selection of a call and replaced as a whole when its data arrives. It
+        /// stays null until the first call has been chosen.
         /// </summary>
         private CatPostulado[] post;
         private PlazaPostulado[] plaza;
@@ -115,7 +115,7 @@ namespace convoview.Pages
                         builder.AddMarkupContent(22, "\n");
                         builder.OpenElement(23, "div");
                         builder.AddAttribute(24, "class", "accordion accordion-flush mb-5");
-                        builder.AddAttribute(25, "id", "'a'+" + p.IdPlazaCat);
+                        builder.AddAttribute(25, "id", "a" + p.IdPlazaCat);
 
                         // Categories with no positions still get their heading and an empty
                         // accordion container.
@@ -167,7 +167,7 @@ namespace convoview.Pages
                                 builder.OpenElement(48, "div");
                                 builder.AddAttribute(49, "id", cp.IdPlaza);
                                 builder.AddAttribute(50, "class", "accordion-collapse collapse");
-                                builder.AddAttribute(51, "data-bs-parent", "#accordionExample");
+                                builder.AddAttribute(51, "data-bs-parent", "#a" + p.IdPlazaCat);
                                 builder.OpenElement(52, "div");
                                 builder.AddAttribute(53, "class", "accordion-body bg-light pb-4 mb-3");
                                 builder.OpenElement(54, "div");
@@ -290,6 +290,7 @@ namespace convoview.Pages
             // chosen call stay on screen.
             if (!string.IsNullOrEmpty(e.Value?.ToString()))
             {
+                post = null;
                 //lee parametro email usuario auth
                 string? email = (await AuthenticationStateTask).User.FindFirst(ClaimTypes.UserData)?.Value;
 
@@ -301,8 +302,8 @@ namespace convoview.Pages
                 }
                 else
                 {
-                    // On error or empty data, post keeps its previous value. Only a successful
-                    // response replaces the list shown.
+                    // On error or empty data, post stays cleared, so no other call's applicants
+                    // are shown under this one.
                     if (response.Response?.data != null)
                     {
                         post = JsonConvert.DeserializeObject<CatPostulado[]>(response.Response?.data?.ToString());
