@@ -30,7 +30,7 @@ namespace convoview.Pages
             // résumé, then apply to a position from an open call. Keep it in step with the screens
             // it shows.
             builder.AddMarkupContent(3,
-                "<div class=\"accordion accordion-flush mb-5\">" +
+                "<div class=\"accordion accordion-flush mb-5\" id=\"accordionExample\">" +
                 "<div class=\"accordion-item\">" +
                 "<h2 class=\"accordion-header\"><button class=\"accordion-button collapsed\" type=\"button\" data-bs-toggle=\"collapse\" data-bs-target=\"#a1\" aria-controls=\"a1\"><b class=\"me-2\">1. </b>\n" +
                 "<span>Registrarse / Iniciar sesión</span></button></h2>\n" +

@@ -64,6 +64,7 @@ namespace convoview.Pages
             if (plzd.Error)
             {
                 error = await plzd.ObtenerMensajeError();
+                await swal.FireAsync("Error", error, SweetAlertIcon.Error);
             }
             else
             {
@@ -143,6 +144,10 @@ namespace convoview.Pages
                         }
                     }
                 }
+                else
+                {
+                    await swal.FireAsync("Error", await postula.ObtenerMensajeError(), SweetAlertIcon.Error);
+                }
             }
         }
 
@@ -176,10 +181,10 @@ namespace convoview.Pages
 
                     builder.OpenElement(13, "div");
                     builder.AddAttribute(14, "class", "accordion accordion-flush mb-5");
-                    builder.AddAttribute(15, "id", "'a'+" + categoria.IdCat);
+                    builder.AddAttribute(15, "id", "a" + categoria.IdCat);
                     foreach (Plaza plaza in categoria.Plazas)
                     {
-                        PintarPlaza(builder, plaza);
+                        PintarPlaza(builder, plaza, categoria.IdCat);
                         i++;
                     }
                     builder.CloseElement();
@@ -196,7 +201,7 @@ namespace convoview.Pages
             }
         }
 
-        private void PintarPlaza(RenderTreeBuilder builder, Plaza plaza)
+        private void PintarPlaza(RenderTreeBuilder builder, Plaza plaza, string idCat)
         {
             builder.OpenElement(20, "div");
             builder.AddAttribute(21, "class", "accordion-item");
@@ -218,7 +223,7 @@ namespace convoview.Pages
             builder.OpenElement(34, "div");
             builder.AddAttribute(35, "id", plaza.Id_plaza);
             builder.AddAttribute(36, "class", "accordion-collapse collapse");
-            builder.AddAttribute(37, "data-bs-parent", "#accordionExample");
+            builder.AddAttribute(37, "data-bs-parent", "#a" + idCat);
             builder.OpenElement(38, "div");
             builder.AddAttribute(39, "class", "accordion-body bg-light pb-4 mb-3");
             builder.OpenElement(40, "div");
