@@ -96,6 +96,8 @@ namespace convoview.Pages
             if (responseHTTP.Error)
             {
                 haydatos = false;
+                var message = await responseHTTP.ObtenerMensajeError();
+                await swal.FireAsync("Error", message, SweetAlertIcon.Error);
                 return;
             }
             else

@@ -113,9 +113,9 @@ namespace convoview.Pages
             builder.OpenElement(12, "div");
             builder.AddAttribute(13, "class", todas ? "card border-0 bg-light h-100 p-xl-2 position-relative" : "card border-0 bg-light h-100 p-xl-2");
             // ParseExact throws a FormatException unless Ffin_convo is exactly yyyy/MM/dd. The
-            // parsed date is local midnight, so a call is marked closed from the start of its
+            // parsed date is local midnight, so a call is marked closed from the day after its
             // closing day.
-            if (todas && DateTime.ParseExact(c.Ffin_convo, "yyyy/MM/dd", CultureInfo.InvariantCulture) < DateTime.Now)
+            if (todas && DateTime.ParseExact(c.Ffin_convo, "yyyy/MM/dd", CultureInfo.InvariantCulture) < DateTime.Today)
             {
                 builder.AddMarkupContent(14, "<span class=\"position-absolute badge rounded-pill bg-danger\" style=\"top: -10px; right: 10px;\">Cerrada</span>");
             }
@@ -177,11 +177,12 @@ namespace convoview.Pages
         { 
             List<Convocatoria> convocatorias = new List<Convocatoria>();
             var getconvo = await api.GetConvocatoriasAbiertas();
-            // On failure, the message is kept in the shared error field. GetTodasConvocatorias can
-            // overwrite it later.
+            // On failure, the message is shown and kept in the shared error field.
+            // GetTodasConvocatorias can overwrite it later.
             if (getconvo.Error)
             {
                 error = await getconvo.ObtenerMensajeError();
+                await swal.FireAsync("Error", error, SweetAlertIcon.Error);
             }
             else
             { 
@@ -211,6 +212,7 @@ namespace convoview.Pages
             if (getconvo.Error)
             {
                 error = await getconvo.ObtenerMensajeError();
+                await swal.FireAsync("Error", error, SweetAlertIcon.Error);
             }
             else if (getconvo.Response.data != null)
             {
