@@ -97,7 +97,7 @@ namespace convoview.Pages
             builder.AddAttribute(26, "tabindex", "1");
             if (convo != null && convo.Length != 0)
             {
-                TablaConvocatorias(builder, 27, convo, ref i, "flexSwitchCheckDefault");
+                TablaConvocatorias(builder, 27, convo, ref i, "flexSwitchCheckDefault2");
             }
             else
             {

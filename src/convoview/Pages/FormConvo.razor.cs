@@ -385,7 +385,7 @@ namespace convoview.Pages
 
                 form.OpenElement(60, "div");
                 form.AddAttribute(61, "class", "mb-3 col-6");
-                form.AddMarkupContent(62, "<label for=\"Categoría\" class=\"form-label\">Categoría</label>");
+                form.AddMarkupContent(62, "<label for=\"Categoria\" class=\"form-label\">Categoría</label>");
                 form.OpenComponent<InputSelect<string>>(63);
                 form.AddAttribute(64, "class", "form-select");
                 form.AddAttribute(65, "id", "Categoria");
@@ -439,7 +439,7 @@ namespace convoview.Pages
 
                 form.OpenElement(92, "div");
                 form.AddAttribute(93, "class", "mb-3 col-6");
-                form.AddMarkupContent(94, "<label for=\"Departamento\" class=\"form-label\">Estado de la convocatoria</label>");
+                form.AddMarkupContent(94, "<label for=\"flexSwitchCheckDefault\" class=\"form-label\">Estado de la convocatoria</label>");
                 form.OpenElement(95, "div");
                 form.AddAttribute(96, "class", "form-check form-switch");
                 form.OpenComponent<InputCheckbox>(97);

@@ -101,6 +101,7 @@ namespace convoview.Pages
             Disabled = true;
             Console.WriteLine("Captcha Time Out with message " + e.ErrorMessage);
             errorMessage = "Captcha Timeout: " + e.ErrorMessage;
+            StateHasChanged();
         }
 
         private void SuccessCallBack(CaptchaSuccessEventArgs e)
