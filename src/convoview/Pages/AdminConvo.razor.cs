@@ -110,9 +110,7 @@ namespace convoview.Pages
             builder.OpenComponent<Dialog>(29);
             builder.AddAttribute(30, "Size", size);
             builder.AddAttribute(31, "Centered", isCentered);
-            // Passed as bool? because the Dialog parameter is nullable. A plain bool would not
-            // match that parameter type.
-            builder.AddAttribute(32, "IsShowing", (bool?)isShowing);
+            builder.AddAttribute(32, "IsShowing", isShowing);
             builder.AddAttribute(33, "Animation", animation);
             // Closing the dialog by any route (header X, footer button, FormConvo's callback or
             // the dialog's own hide) ends in CerrarModal, which reloads both lists.

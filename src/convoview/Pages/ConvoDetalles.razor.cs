@@ -75,7 +75,7 @@ namespace convoview.Pages
                     {
                         cplazas.Add(cv);
                         nombConvo = cv.Plazas[0].Nomb_convo.ToString();
-                        detailConvo = cv.Plazas[0].Desc_convo?.ToString();
+                        detailConvo = cv.Plazas[0].Desc_convo;
                     }
                 }
             }
@@ -92,8 +92,7 @@ namespace convoview.Pages
         public async Task Postularse(string id_plaza, string nomb_plaza)
         {
             int timer = 3000;
-            SweetAlertOptions sweetAlertOptions;
-            sweetAlertOptions = new SweetAlertOptions();
+            var sweetAlertOptions = new SweetAlertOptions();
             sweetAlertOptions.Position = SweetAlertPosition.Center;
             sweetAlertOptions.Icon = SweetAlertIcon.Question;
             sweetAlertOptions.Title = "Confirmar postulación";
@@ -104,8 +103,7 @@ namespace convoview.Pages
             sweetAlertOptions.ShowCancelButton = true;
             sweetAlertOptions.ShowConfirmButton = true;
 
-            var result = new SweetAlertResult();
-            result = await swal.FireAsync(sweetAlertOptions);
+            var result = await swal.FireAsync(sweetAlertOptions);
             if (result.IsConfirmed)
             {
                 var json = @"{

@@ -231,8 +231,7 @@ namespace convoview.Pages
                 ShowConfirmButton = true
             };
 
-            var result = new SweetAlertResult();
-            result = await swal.FireAsync(options);
+            var result = await swal.FireAsync(options);
 
             // Only the "Aceptar" button sets IsConfirmed. Cancelling or dismissing the dialog
             // deletes nothing.

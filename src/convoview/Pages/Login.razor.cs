@@ -48,7 +48,7 @@ namespace convoview.Pages
         {
             int tiempcierre = 3000;
             await swal.ShowLoadingAsync();
-            var ret = await api.Login(campo.Email.ToString());
+            var ret = await api.Login(campo.Email);
             await swal.HideLoadingAsync();
             if (ret.Error)
             {
@@ -58,16 +58,14 @@ namespace convoview.Pages
             }
             else
             {
-                Respuesta res = new Respuesta();
-                res.data = new System.Dynamic.ExpandoObject();
-                res = JsonConvert.DeserializeObject<Respuesta>(ret.Response.ToString());
+                Respuesta res = JsonConvert.DeserializeObject<Respuesta>(ret.Response.ToString());
                 if (res.data.register.ToString() == "1")
                 {
                     SweetAlertOptions VregisterOptions = new SweetAlertOptions();
                     VregisterOptions.Position = SweetAlertPosition.Center;
                     VregisterOptions.Icon = SweetAlertIcon.Warning;
                     VregisterOptions.Title = "Debe registrarse";
-                    VregisterOptions.Text = "El correo " + campo.Email.ToString() + " no lo hemos encontrado en nuestra base de datos. Sin embargo le hemos enviado un codigo de validación para proceder con el registro.";
+                    VregisterOptions.Text = "El correo " + campo.Email + " no lo hemos encontrado en nuestra base de datos. Sin embargo le hemos enviado un codigo de validación para proceder con el registro.";
                     VregisterOptions.ConfirmButtonText = "Validar";
                     VregisterOptions.CancelButtonText = "Cancelar";
                     VregisterOptions.ShowConfirmButton = true;
@@ -83,9 +81,9 @@ namespace convoview.Pages
                     ConfirmCode.Position = SweetAlertPosition.Center;
                     ConfirmCode.Icon = SweetAlertIcon.Success;
                     ConfirmCode.Title = "Validación";
-                    ConfirmCode.Text = "Hemos enviado un código de validación a " + campo.Email.ToString();
+                    ConfirmCode.Text = "Hemos enviado un código de validación a " + campo.Email;
                     ConfirmCode.ShowConfirmButton = false;
-                    ConfirmCode.Timer = Convert.ToInt32(tiempcierre);
+                    ConfirmCode.Timer = tiempcierre;
                     await swal.FireAsync(ConfirmCode);
                     campoval.Registrar = false;
 

@@ -191,8 +191,7 @@ namespace convoview.Pages
                 ShowConfirmButton = true
             };
 
-            SweetAlertResult result = new SweetAlertResult();
-            result = await swal.FireAsync(option);
+            SweetAlertResult result = await swal.FireAsync(option);
 
             // Only these three fields are sent. Nulls become empty strings, so the payload always
             // carries all three keys.

@@ -216,7 +216,7 @@ namespace convoview.Pages
         private async Task OnInputFileChange(InputFileChangeEventArgs args)
         {
             // FName keeps the first file's name, which is shown in the confirmation dialog.
-            FName = args.File.Name.ToString();
+            FName = args.File.Name;
             Logger.LogInformation("file -> " + FName);
             Logger.LogInformation("file -> " + SelectedFileName);
             SelectedFile = args.File;
@@ -304,8 +304,7 @@ namespace convoview.Pages
                         ShowCancelButton = true,
                         ShowConfirmButton = true,
                     };
-                    SweetAlertResult result = new SweetAlertResult();
-                    result = await swal.FireAsync(alertOptions);
+                    SweetAlertResult result = await swal.FireAsync(alertOptions);
                     if (result.IsConfirmed)
                     {   /*Envío de Archivo*/
                         // The body is posted only after confirmation. Cancelling leaves it to be

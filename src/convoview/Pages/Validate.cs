@@ -112,8 +112,7 @@ namespace convoview.Pages
                 return false;
             }
 
-             var respuesta =new Token();
-             respuesta = JsonConvert.DeserializeObject<Token>( httpResponse.Response.ToString());
+             var respuesta = JsonConvert.DeserializeObject<Token>( httpResponse.Response.ToString());
              Logger.LogInformation("token recibido");
 
              // Only a non-empty token is handed to the login service; an empty one leaves the user

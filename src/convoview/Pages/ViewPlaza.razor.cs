@@ -185,8 +185,6 @@ namespace convoview.Pages
                 ShowConfirmButton = true,
             };
 
-            var resutl = new SweetAlertResult();
-
             var instance = await swal.FireAsync(options);
 
             if (instance.IsConfirmed)
