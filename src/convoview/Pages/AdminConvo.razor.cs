@@ -291,8 +291,8 @@ namespace convoview.Pages
             var responseHTTP = await api.Get<Token, Respuesta>("https://convo.example/apiconvo/api/convocatoria");
             if (responseHTTP.Error)
             {
-                var message2 = await responseHTTP.ObtenerMensajeError();
-                await swal.FireAsync("Error",message2 , SweetAlertIcon.Error);
+                var message = await responseHTTP.ObtenerMensajeError();
+                await swal.FireAsync("Error", message, SweetAlertIcon.Error);
             }
             else
             {
@@ -306,8 +306,8 @@ namespace convoview.Pages
             var responseHTTP2 = await api.Get<Token, Respuesta>("https://convo.example/apiconvo/api/convocatoria/all");
             if (responseHTTP2.Error)
             {
-                var message2 = await responseHTTP2.ObtenerMensajeError();
-                await swal.FireAsync("Error", message2, SweetAlertIcon.Error);
+                var message = await responseHTTP2.ObtenerMensajeError();
+                await swal.FireAsync("Error", message, SweetAlertIcon.Error);
             }
             else
             {

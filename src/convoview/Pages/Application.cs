@@ -188,7 +188,7 @@ namespace convoview.Pages
                                 // A null PartPost leaves an empty tbody under the header row.
                                 if (p.PlazaPostulado[j].PartPost != null)
                                 {
-                                    foreach (var id in p.PlazaPostulado[j].PartPost)
+                                    foreach (var participante in p.PlazaPostulado[j].PartPost)
                                     {
                                         i = i + 1;
                                         builder.OpenElement(60, "tr");
@@ -200,21 +200,21 @@ namespace convoview.Pages
                                         builder.AddMarkupContent(65, "\n");
                                         builder.OpenElement(66, "td");
                                         builder.AddAttribute(67, "class", "small");
-                                        builder.AddContent(68, id.NombreParticipante);
+                                        builder.AddContent(68, participante.NombreParticipante);
                                         builder.AddMarkupContent(69, "\n");
                                         builder.OpenElement(70, "small");
                                         builder.AddAttribute(71, "class", "d-block");
-                                        builder.AddContent(72, id.EmailParticipante);
+                                        builder.AddContent(72, participante.EmailParticipante);
                                         builder.CloseElement();
                                         builder.CloseElement();
                                         builder.AddMarkupContent(73, "\n");
                                         builder.OpenElement(74, "td");
-                                        builder.AddContent(75, id.TeleParticipante);
+                                        builder.AddContent(75, participante.TeleParticipante);
                                         builder.CloseElement();
                                         builder.AddMarkupContent(76, "\n");
                                         builder.OpenElement(77, "td");
                                         builder.OpenElement(78, "small");
-                                        builder.AddContent(79, id.FechaPostula);
+                                        builder.AddContent(79, participante.FechaPostula);
                                         builder.CloseElement();
                                         builder.CloseElement();
                                         builder.AddMarkupContent(80, "\n");
@@ -222,7 +222,7 @@ namespace convoview.Pages
                                         builder.OpenElement(82, "a");
                                         // The résumé link opens the stored file URL in a new tab.
                                         // It is rendered exactly as the API returns it.
-                                        builder.AddAttribute(83, "href", id.FileCurriculum);
+                                        builder.AddAttribute(83, "href", participante.FileCurriculum);
                                         builder.AddAttribute(84, "target", "_blank");
                                         builder.AddAttribute(85, "class", "btn btn-sm btn-success");
                                         builder.AddContent(86, "Ver");

@@ -21,7 +21,7 @@ namespace convoview.Pages
         [Inject] private IApiConvo api { get; set; }
         [Inject] private ILogger<Convo> Logger { get; set; }
         public List<Convocatoria> cvtorias;
-        public List<Convocatoria> contorias; 
+        public List<Convocatoria> todasConvocatorias; 
         private string error = "";
         Respuesta resp = new Respuesta();
         Convocatoria[] convo;
@@ -67,7 +67,7 @@ namespace convoview.Pages
             builder.AddAttribute(24, "tabindex", "1");
             // The "all" pane is rendered for every visitor, even though only authorized users get
             // its tab button.
-            RenderLista(builder, contorias, true);
+            RenderLista(builder, todasConvocatorias, true);
             builder.CloseElement();
 
             builder.CloseElement();
@@ -171,7 +171,7 @@ namespace convoview.Pages
         protected override async Task OnInitializedAsync()
         {
             cvtorias = await GetConvocatorias();
-            contorias = await GetTodasConvocatorias();
+            todasConvocatorias = await GetTodasConvocatorias();
         } 
         public async Task<List<Convocatoria>> GetConvocatorias()
         { 

@@ -21,12 +21,12 @@ using Toolbelt.Blazor.FileDropZone;
 namespace convoview.Pages
 {
     /// <summary>
-    /// The page has two routes; uriPlaza is set only when the applicant arrives through
-    /// /upload/{uriPlaza}, and only then are they sent on to that vacancy after an upload.
+    /// The page has two routes; idConvo is set only when the applicant arrives through
+    /// /upload/{idConvo}, and only then are they sent on to that call's details after an upload.
     /// </summary>
     [Authorize]
     [Route("/upload")]
-    [Route("/upload/{uriPlaza}")]
+    [Route("/upload/{idConvo}")]
     public class Upload : ComponentBase
     {
         [Inject]
@@ -42,7 +42,7 @@ namespace convoview.Pages
         [Inject]
         private ILogger<Upload> Logger { get; set; }
         [Parameter]
-        public string uriPlaza { get; set; }
+        public string idConvo { get; set; }
 
         /// <summary>
         /// This is the CSS isolation scope attribute that is added to every element so the
@@ -338,7 +338,7 @@ namespace convoview.Pages
                             if (Farch.FileName != null)
                             {
                                 TieneCurriculum = true;
-                                if (uriPlaza != null)
+                                if (idConvo != null)
                                 {
                                     SweetAlertOptions alertOptions3 = new SweetAlertOptions
                                     {
@@ -351,7 +351,7 @@ namespace convoview.Pages
                                     await swal.FireAsync(alertOptions3);
                                     // This is client-side navigation without a forced reload, and
                                     // it adds a history entry.
-                                    navigationManager.NavigateTo("/detalles/" + uriPlaza, false, false);
+                                    navigationManager.NavigateTo("/detalles/" + idConvo, false, false);
                                 }
                             }
                         }

@@ -14,13 +14,13 @@ namespace convoview.Pages
     public class ViewPlaza : ComponentBase
     {
         public int i;
-        public Plaza? plzs;
+        public Plaza? plaza;
         [Parameter]
         public string? idPlaza { get; set; }
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
-            if (!loader && plzs != null)
+            if (!loader && plaza != null)
             {
                 builder.OpenElement(0, "div");
                 builder.AddAttribute(1, "class", "container text-start mt-5");
@@ -32,7 +32,7 @@ namespace convoview.Pages
                 builder.AddAttribute(5, "class", "col-12");
                 builder.AddMarkupContent(6, "<small class=\"fw-bold text-muted\">Plaza:</small>");
                 builder.OpenElement(7, "h3");
-                builder.AddContent(8, plzs.Nomb_plaza);
+                builder.AddContent(8, plaza.Nomb_plaza);
                 builder.CloseElement();
                 builder.CloseElement();
 
@@ -42,13 +42,13 @@ namespace convoview.Pages
                 builder.AddAttribute(11, "class", "col-12");
                 builder.OpenElement(12, "div");
                 builder.AddAttribute(13, "class", "row");
-                AddDetail(builder, 20, "CONTRATO", plzs.Desc_contrato);
-                AddDetail(builder, 30, "DEDICACIÓN", plzs.Desc_dedi);
-                AddDetail(builder, 40, "CATEGORÍA", plzs.Desc_pcat);
-                AddDetail(builder, 50, "CIUDAD", plzs.Ciudad);
-                AddDetail(builder, 60, "PERIODO", plzs.Periodo);
-                AddDetail(builder, 70, "CONVOCATORIA", plzs.Nomb_convo);
-                AddDetail(builder, 80, "SALARIO", plzs.Sala_plaza);
+                AddDetail(builder, 20, "CONTRATO", plaza.Desc_contrato);
+                AddDetail(builder, 30, "DEDICACIÓN", plaza.Desc_dedi);
+                AddDetail(builder, 40, "CATEGORÍA", plaza.Desc_pcat);
+                AddDetail(builder, 50, "CIUDAD", plaza.Ciudad);
+                AddDetail(builder, 60, "PERIODO", plaza.Periodo);
+                AddDetail(builder, 70, "CONVOCATORIA", plaza.Nomb_convo);
+                AddDetail(builder, 80, "SALARIO", plaza.Sala_plaza);
                 builder.CloseElement();
                 builder.CloseElement();
 
@@ -57,17 +57,17 @@ namespace convoview.Pages
                 builder.OpenElement(91, "div");
                 builder.AddAttribute(92, "class", "col-12");
                 builder.OpenElement(93, "p");
-                builder.AddContent(94, (MarkupString)plzs.Desc_plaza);
+                builder.AddContent(94, (MarkupString)plaza.Desc_plaza);
                 builder.CloseElement();
                 builder.CloseElement();
 
                 builder.CloseElement();
 
-                if (plzs.EsPostulado == null)
+                if (plaza.EsPostulado == null)
                 {
                     builder.AddMarkupContent(100, "<div class=\"row mt-4\"><div class=\"col text-end\"><a href=\"help\" class=\"btn btn-primary rounded-pill px-3\">¿Cómo postularse?</a></div></div>");
                 }
-                else if (plzs.EsPostulado == "1")
+                else if (plaza.EsPostulado == "1")
                 {
                     builder.AddMarkupContent(101, "<div class=\"row\"><div class=\"col text-end\"><a href=\"myapplications\" class=\"btn btn-success rounded-pill px-3\">POSTULADO</a></div></div>");
                 }
@@ -79,7 +79,7 @@ namespace convoview.Pages
                     builder.AddAttribute(105, "class", "col text-end");
                     builder.OpenElement(106, "button");
                     builder.AddAttribute(107, "class", "btn btn-primary");
-                    builder.AddAttribute(108, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => Postularse(plzs.Id_plaza, plzs.Nomb_plaza, plzs.IdConvo)));
+                    builder.AddAttribute(108, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => Postularse(plaza.Id_plaza, plaza.Nomb_plaza, plaza.IdConvo)));
                     builder.AddContent(109, "POSTULARME");
                     builder.CloseElement();
                     builder.CloseElement();
@@ -90,7 +90,7 @@ namespace convoview.Pages
                 return;
             }
 
-            if (!loader && plzs == null)
+            if (!loader && plaza == null)
             {
                 builder.AddMarkupContent(110, "<div class=\"mt-5 pt-5 text-center\"><p>No se encontró plaza</p></div>");
                 return;
@@ -114,38 +114,38 @@ namespace convoview.Pages
         protected override async Task OnInitializedAsync()
         {
 
-            plzs = await GetPlazas();
+            plaza = await GetPlaza();
 
             loader = false;
         }
 
         
-        public async Task<Plaza> GetPlazas()
+        public async Task<Plaza> GetPlaza()
         {
-            Plaza cplazas = new Plaza();
+            Plaza resultado = new Plaza();
 
             var httpResponse = await api.GetPlaza("https://convocatorias.example/apiconvo/api/plaza/view/"+idPlaza);
             if (httpResponse.Error)
             {
                 error = await httpResponse.ObtenerMensajeError();
                 await swal.FireAsync("Error", error, SweetAlertIcon.Error);
-                cplazas = null;
+                resultado = null;
             }
             else if (httpResponse.Response != null)
             {
                 Plaza[]? plds = JsonConvert.DeserializeObject<Plaza[]>(httpResponse.Response.ToString());
                 if (plds?.Length > 0)
                 {
-                    cplazas = plds[0];
+                    resultado = plds[0];
 
                 }
                 else
                 {
-                    cplazas = null;
+                    resultado = null;
                 }
             }
 
-            return cplazas;
+            return resultado;
         }
 
 
@@ -156,7 +156,7 @@ namespace convoview.Pages
         [Inject]
         private IApiConvo api { get; set; }
         [Inject]
-        private ILogger<ConvoDetalles> Logger { get; set; }
+        private ILogger<ViewPlaza> Logger { get; set; }
         public bool loader = true;
         private string error = "";
 
@@ -215,7 +215,7 @@ namespace convoview.Pages
 
                         await swal.FireAsync(options3);
 
-                        plzs = await GetPlazas();
+                        plaza = await GetPlaza();
 
                         
                     }
